@@ -667,6 +667,7 @@ class SteamAchievements : MonoBehaviour {
 		if (!SteamManager.Initialized)
 			return;
 
+		m_GameID = new CGameID(SteamUtils.GetAppID());
 		// Register Steam Callback
 		m_UserAchievementStored = Callback<UserAchievementStored_t>.Create(OnAchievementStored);
 	}
@@ -703,6 +704,7 @@ class SteamAchievements : MonoBehaviour {
 
         // mark it down
         SteamUserStats.SetAchievement(achievement.m_eAchievementID.ToString());
+        SteamUserStats.StoreStats();
     }
 
     void OnApplicationQuit() {
